@@ -146,7 +146,7 @@ public class GameController : MonoBehaviour
         CarControlType ctrlType =(CarControlType)controlType;
         _carControlManager.SetCarControl(ctrlType);
         _gameViewController.UpdateControlType(ctrlType);
-       
+        PlayerData.ControlType = ctrlType;
     }
 
     /// <summary>

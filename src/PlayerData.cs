@@ -49,14 +49,14 @@ public class PlayerData
     }
 
     /// <summary>
-    /// Call this before reading any property. Missing keys fall back to control type 0, car 0 and 0
-    /// tanks.
+    /// Call this before reading any property. Missing keys fall back to control type 0, car 0,
+    /// unlocked car 0 and 0 tanks.
     /// </summary>
     public static void LoadSavedData()
     {
         _carControlType = (CarControlType)PlayerPrefs.GetInt(Constants.CAR_CONTROL_TYPE_SAVE_NAME, 0);
         _carIndex = PlayerPrefs.GetInt(Constants.CAR_INDEX_SAVE_NAME, 0);
-        _unlockedCarIndex = 5;
+        _unlockedCarIndex = PlayerPrefs.GetInt(Constants.UNLOCKED_CAR_SAVE_NAME, 0);
         _collectedTanks = PlayerPrefs.GetInt(Constants.COLLECTED_TANKS_COUNT_SAVE_NAME, 0);
     }
 }

@@ -30,6 +30,7 @@ public class SpreadCollectable : MonoBehaviour
 
     void Start()
     {
+        if (spread) Spread();
         // Index 0 is this object itself, so it is skipped. Each name becomes index plus parent
         // name and serves as the saved key. Reordering children changes which tanks count as
         // collected.
