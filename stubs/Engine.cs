@@ -115,7 +115,10 @@ namespace UnityEngine
 
         public static void ApplicationPause(bool paused) => Each(b => b.awoken, b => b.Call("OnApplicationPause", paused));
 
-        /// <summary>Unloads the scene and resets time; PlayerPrefs are read again, as at a new start.</summary>
+        /// <summary>
+        /// Unloads the scene and resets time and the random sequence; PlayerPrefs are read again, as at
+        /// a new start.
+        /// </summary>
         public static void Clear()
         {
             objects.Clear();
@@ -146,7 +149,7 @@ namespace UnityEngine
 
         private static void Each(Func<MonoBehaviour, bool> when, Action<MonoBehaviour> act)
         {
-            foreach (var b in objects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (var b in objects.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
                 if (!b.destroyed && b.gameObject.activeInHierarchy && when(b))
                     act(b);
         }
