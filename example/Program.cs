@@ -57,8 +57,7 @@ public static class Program
     private static bool Click(string target, string argument)
     {
         var parts = target.Split('.');
-        var component = Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-            .FirstOrDefault(c => c.GetType().Name == parts[0]);
+        var component = Engine.Active<Component>().FirstOrDefault(c => c.GetType().Name == parts[0]);
         var method = parts.Length == 2 ? component?.GetType().GetMethods().FirstOrDefault(m => m.Name == parts[1]
             && m.GetParameters().Length == (argument == null ? 0 : 1)) : null;
         if (method == null)
@@ -89,7 +88,7 @@ public static class Program
             + $" play={OnOff(s.PlayButton.interactable)} tanks={s.TanksText.text} fuel={s.FuelFill.fillAmount.ToString("0.00", inv)}"
             + $" control={s.Controls.FirstOrDefault(c => c.GetComponent<UnityEngine.UI.Image>().sprite?.name == "Selected")?.name}"
             + $" repair={OnOff(s.RepairButton.activeSelf)} unlocked={(s.UnlockedPopup.activeSelf ? s.UnlockedImage.sprite.name : "off")}"
-            + $" preclose={OnOff(Engine.objects.Any(g => g.activeInHierarchy && g.GetComponent<PreClosePopup>() != null))}"
+            + $" preclose={OnOff(Engine.Active<PreClosePopup>().Any())}"
             + $" hint={OnOff(s.Hint.activeSelf)} collected={OnOff(s.CollectedText.enabled)}";
     }
 }

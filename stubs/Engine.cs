@@ -147,6 +147,9 @@ namespace UnityEngine
                     coroutines.Remove(c);
         }
 
+        /// <summary>The components of type T on active objects.</summary>
+        internal static IEnumerable<T> Active<T>() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>());
+
         private static void Each(Func<MonoBehaviour, bool> when, Action<MonoBehaviour> act)
         {
             foreach (var b in objects.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
@@ -254,7 +257,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             hitInfo = new RaycastHit();
-            foreach (var box in Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<BoxCollider>()).Where(b => b.enabled))
+            foreach (var box in Engine.Active<BoxCollider>().Where(b => b.enabled))
             {
                 var min = box.transform.position + box.center - box.size * 0.5f;
                 var max = min + box.size;
