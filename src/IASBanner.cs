@@ -30,7 +30,8 @@ public class IASBanner : MonoBehaviour
                 (!IsBackscreen && IAS_Manager.Instance.Main_IASReady))
             {
                 _texture.texture = IAS_Manager.Instance.GetAdTexture(Id, IsBackscreen);
-                _texture.gameObject.AddComponent<BoxCollider>();
+                if (_texture.GetComponent<BoxCollider>() == null)
+                    _texture.gameObject.AddComponent<BoxCollider>();
                 _texture.enabled = true;
                 _loaded = true;
             }
