@@ -127,9 +127,8 @@ public class GameViewController : MonoBehaviour
     {
         if (!_preClosePopup)
         {
-            var inst = Instantiate(preClosePopupPrefab);
-            inst.Initialise(OnYesButtonClicked, OnNoButtonCLicked, OnRateButtonClicked); ;
-            _preClosePopup = inst;
+            _preClosePopup = Instantiate(preClosePopupPrefab);
+            _preClosePopup.Initialise(OnYesButtonClicked, OnNoButtonCLicked, OnRateButtonClicked);
         }
         else _preClosePopup.Dismiss();
     }
