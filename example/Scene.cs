@@ -34,7 +34,7 @@ public class Scene
         var carCamera = Make("Car Camera");
         carCamera.AddComponent<Camera>();
         var rccCamera = carCamera.AddComponent<RCC_Camera>();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Constants.CARS_COUNT; i++)
         {
             var car = Make("Car " + i);
             car.AddComponent<Rigidbody>();
@@ -47,7 +47,7 @@ public class Scene
 
         var garageCamera = Make("Garage Camera").AddComponent<Camera>();
         var platform = Set(Make("Platform").AddComponent<LoopRotation>(), "_speed", 30f);
-        s.ViewCars = Enumerable.Range(0, 6).Select(i => Make("View Car " + i, platform.transform, false)).ToList();
+        s.ViewCars = Enumerable.Range(0, Constants.CARS_COUNT).Select(i => Make("View Car " + i, platform.transform, false)).ToList();
 
         // The UI stands apart from the map, so that no ray of the game meets it.
         var canvas = Make("Canvas", position: new Vector3(0, -100, 0)).transform;
