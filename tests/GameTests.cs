@@ -11,12 +11,12 @@ using Xunit;
 /// Each test starts the game as the example does (no saved data unless given, the scene loaded, one
 /// frame run) and types its commands through Program.Run; the stand-ins' lines are read from the output.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     private readonly StringWriter _output = new StringWriter();
     private Scene _scene;
 
-    public JobTests()
+    public GameTests()
     {
         Engine.Clear();
         PlayerPrefs.DeleteAll();
